@@ -50,6 +50,12 @@ public class MainMenu_UiControl : MonoBehaviour, OuyaSDK.IMenuButtonUpListener, 
     
     public void Awake() {
         InputManager.Setup();
+        OuyaSDK.registerPurchaseListener(this);
+        OuyaSDK.registerGetProductsListener(this);
+        OuyaSDK.registerMenuButtonUpListener(this);
+        OuyaSDK.registerMenuAppearingListener(this);
+        OuyaSDK.registerPauseListener(this);
+        OuyaSDK.registerResumeListener(this);
         panelClosing.SetActive(false);
         QualitySettings.vSyncCount = 0;
 

@@ -62,12 +62,13 @@ public class ScoresCleanup : MonoBehaviour {
 
 	public virtual void Next ()
 	{
-		// b counts from 1 to 28, then a moves to 2 and b restarts at 1: "128" is followed by "21".
+		// b counts from 1 to 28, then a moves to 2 and b restarts at 1: "128" is followed by "21", and the walk ends after "228".
 		if (b != 28) b++;
 		else if (a != 2) {
 			b = 1;
 			a = 2;
 		}
+		else return;
 		
 		StartCoroutine(CleanupScores(a.ToString() + b.ToString()));
 	}
