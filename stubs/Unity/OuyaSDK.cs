@@ -1,4 +1,4 @@
-// Stand-in for the OUYA billing SDK (OuyaSDK): no store here. Products come from its catalogue (empty until a
+// Stand-in for the OUYA billing SDK (OuyaSDK): no store here. Listeners are kept per kind. Products come from its catalogue (empty until a
 // test fills it), and a purchase is answered unpaid unless a test's own call sets answer to "paid".
 using System.Collections.Generic;
 using System.Linq;
@@ -38,28 +38,31 @@ public static class OuyaSDK {
     public static string answer;
     /// <summary>The product ids asked for by requestProductList.</summary>
     public static readonly List<string> asked = new();
-    static readonly List<object> listeners = new();
+    static readonly List<(System.Type kind, object listener)> listeners = new();
+    static void Add<T>(T listener) => listeners.Add((typeof(T), listener));
+    static void Remove<T>(T listener) => listeners.Remove((typeof(T), listener));
+    static List<T> Of<T>() => listeners.Where(l => l.kind == typeof(T)).Select(l => (T)l.listener).ToList();
 
     internal static void Reset() { listeners.Clear(); catalogue.Clear(); asked.Clear(); answer = null; }
 
-    public static void registerPurchaseListener(IPurchaseListener listener) => listeners.Add(listener);
-    public static void registerGetProductsListener(IGetProductsListener listener) => listeners.Add(listener);
-    public static void registerMenuButtonUpListener(IMenuButtonUpListener listener) => listeners.Add(listener);
-    public static void registerMenuAppearingListener(IMenuAppearingListener listener) => listeners.Add(listener);
-    public static void registerPauseListener(IPauseListener listener) => listeners.Add(listener);
-    public static void registerResumeListener(IResumeListener listener) => listeners.Add(listener);
-    public static void unregisterPurchaseListener(IPurchaseListener listener) => listeners.Remove(listener);
-    public static void unregisterGetProductsListener(IGetProductsListener listener) => listeners.Remove(listener);
-    public static void unregisterMenuButtonUpListener(IMenuButtonUpListener listener) => listeners.Remove(listener);
-    public static void unregisterMenuAppearingListener(IMenuAppearingListener listener) => listeners.Remove(listener);
-    public static void unregisterPauseListener(IPauseListener listener) => listeners.Remove(listener);
-    public static void unregisterResumeListener(IResumeListener listener) => listeners.Remove(listener);
+    public static void registerPurchaseListener(IPurchaseListener listener) => Add(listener);
+    public static void registerGetProductsListener(IGetProductsListener listener) => Add(listener);
+    public static void registerMenuButtonUpListener(IMenuButtonUpListener listener) => Add(listener);
+    public static void registerMenuAppearingListener(IMenuAppearingListener listener) => Add(listener);
+    public static void registerPauseListener(IPauseListener listener) => Add(listener);
+    public static void registerResumeListener(IResumeListener listener) => Add(listener);
+    public static void unregisterPurchaseListener(IPurchaseListener listener) => Remove(listener);
+    public static void unregisterGetProductsListener(IGetProductsListener listener) => Remove(listener);
+    public static void unregisterMenuButtonUpListener(IMenuButtonUpListener listener) => Remove(listener);
+    public static void unregisterMenuAppearingListener(IMenuAppearingListener listener) => Remove(listener);
+    public static void unregisterPauseListener(IPauseListener listener) => Remove(listener);
+    public static void unregisterResumeListener(IResumeListener listener) => Remove(listener);
 
     public static bool isIAPInitComplete() => true;
 
     public static void requestProductList(List<Purchasable> purchasables) {
         asked.AddRange(purchasables.Select(p => p.productId));
-        foreach (var l in listeners.OfType<IGetProductsListener>().ToList()) {
+        foreach (var l in Of<IGetProductsListener>()) {
             if (answer == "failure") l.OuyaGetProductsOnFailure(1, "The store answered failure");
             else if (answer == "cancel") l.OuyaGetProductsOnCancel();
             else l.OuyaGetProductsOnSuccess(purchasables.Where(p => catalogue.ContainsKey(p.productId))
@@ -68,7 +71,7 @@ public static class OuyaSDK {
     }
 
     public static void requestPurchase(Purchasable purchasable) {
-        foreach (var l in listeners.OfType<IPurchaseListener>().ToList()) {
+        foreach (var l in Of<IPurchaseListener>()) {
             if (answer == "cancel") l.OuyaPurchaseOnCancel();
             else if (answer == "paid" && catalogue.TryGetValue(purchasable.productId, out var price))
                 l.OuyaPurchaseOnSuccess(new Product(purchasable.productId, price));
