@@ -2,7 +2,6 @@
 // and prints the screen as text.
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 public static class Host {
@@ -40,8 +39,7 @@ public static class Host {
     }
 
     static object Arg(MonoBehaviour b, string method, string text) {
-        var type = b.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-            .FirstOrDefault(m => m.Name == method && m.GetParameters().Length == 1)?.GetParameters()[0].ParameterType;
+        var type = Engine.Message(b.GetType(), method, 1)?.GetParameters()[0].ParameterType;
         var o = GameObject.Find(text);
         if (type == null || o == null) return text;
         return type == typeof(GameObject) ? o : o.GetComponent(type) ?? (object)text;

@@ -53,14 +53,20 @@ public static class Engine {
         UICamera.selectedObject = null;
     }
 
-    /// <summary>Calls a script's message by name (public or not); a coroutine it returns is started.</summary>
+    /// <summary>A script's message of that name and number of parameters (public or not), or null.</summary>
+    public static MethodInfo Message(Type type, string name, int parameters) {
+        var key = (type, name, parameters);
+        if (!methods.TryGetValue(key, out var m))
+            methods[key] = m = type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+                .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == parameters);
+        return m;
+    }
+
+    /// <summary>Calls a script's message by name; a coroutine it returns is started.</summary>
     public static void Call(MonoBehaviour b, string name, params object[] args) {
         if (!scene.Contains(b.gameObject)) return;
-        var key = (b.GetType(), name, args.Length);
-        if (!methods.TryGetValue(key, out var m))
-            methods[key] = m = b.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-                .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args.Length);
-        if (m?.Invoke(b, BindingFlags.DoNotWrapExceptions, null, args, null) is IEnumerator e) b.StartCoroutine(e);
+        if (Message(b.GetType(), name, args.Length)?.Invoke(b, BindingFlags.DoNotWrapExceptions, null, args, null) is IEnumerator e)
+            b.StartCoroutine(e);
     }
 
     internal static void Broadcast(string name) {
