@@ -250,7 +250,8 @@ public class MainMenu_UiControl : MonoBehaviour, OuyaSDK.IMenuButtonUpListener, 
         GoToStart();
     }
     public virtual void GoBack() {
-        if (UICamera.selectedObject.name.Substring(0,4) == "lock") UICamera.selectedObject = GameObject.Find("BACK_LS");
+        if (UICamera.selectedObject == null) return;
+        if (UICamera.selectedObject.name.StartsWith("lock")) UICamera.selectedObject = GameObject.Find("BACK_LS");
         else {
             switch(UICamera.selectedObject.name) {
                 case "MENU_numPlayersPlate":
