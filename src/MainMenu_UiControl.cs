@@ -161,25 +161,21 @@ public class MainMenu_UiControl : MonoBehaviour, OuyaSDK.IMenuButtonUpListener, 
                     ((UIButtonKeys)GameObject.Find("CREDITS").GetComponent(typeof(UIButtonKeys))).selectOnDown = (UIButtonKeys)GameObject.Find("PLAY").GetComponent(typeof(UIButtonKeys));
                     ((UIButtonKeys)GameObject.Find("PLAY").GetComponent(typeof(UIButtonKeys))).selectOnUp = (UIButtonKeys)GameObject.Find("CREDITS").GetComponent(typeof(UIButtonKeys));
 
-                    float hh = GameObject.Find("PLAY").transform.position.y - 0.6f;
-                    var tse = GameObject.Find("PLAY").transform.position;
-                    tse.y = hh;
-                    GameObject.Find("PLAY").transform.position = tse;
+                    var playPosition = GameObject.Find("PLAY").transform.position;
+                    playPosition.y -= 0.6f;
+                    GameObject.Find("PLAY").transform.position = playPosition;
 
-                    float yy = GameObject.Find("BUY").transform.position.y - 0.6f;
-                    var tsi = GameObject.Find("BUY").transform.position;
-                    tsi.y = yy;
-                    GameObject.Find("BUY").transform.position = tsi;
+                    var buyPosition = GameObject.Find("BUY").transform.position;
+                    buyPosition.y -= 0.6f;
+                    GameObject.Find("BUY").transform.position = buyPosition;
 
-                    float zz = GameObject.Find("CONF").transform.position.y - 0.6f;
-                    var tsp = GameObject.Find("CONF").transform.position;
-                    tsp.y = zz;
-                    GameObject.Find("CONF").transform.position = tsp;
+                    var confPosition = GameObject.Find("CONF").transform.position;
+                    confPosition.y -= 0.6f;
+                    GameObject.Find("CONF").transform.position = confPosition;
 
-                    float kk = GameObject.Find("CREDITS").transform.position.y - 0.6f;
-                    var tse2 = GameObject.Find("CREDITS").transform.position;
-                    tse2.y = kk;
-                    GameObject.Find("CREDITS").transform.position = tse2;
+                    var creditsPosition = GameObject.Find("CREDITS").transform.position;
+                    creditsPosition.y -= 0.6f;
+                    GameObject.Find("CREDITS").transform.position = creditsPosition;
                 }
                 break;
             default:
@@ -192,22 +188,18 @@ public class MainMenu_UiControl : MonoBehaviour, OuyaSDK.IMenuButtonUpListener, 
         GameObject.Find("BUY").SetActive(false);
         ((UIButtonKeys)GameObject.Find("PLAY").GetComponent(typeof(UIButtonKeys))).selectOnDown = (UIButtonKeys)GameObject.Find("CONF").GetComponent(typeof(UIButtonKeys));
         ((UIButtonKeys)GameObject.Find("CONF").GetComponent(typeof(UIButtonKeys))).selectOnUp = (UIButtonKeys)GameObject.Find("PLAY").GetComponent(typeof(UIButtonKeys)); 
-        float hh = GameObject.Find("PLAY").transform.position.y - 0.6f;
-        var tse = GameObject.Find("PLAY").transform.position;
-        tse.y = hh;
-        GameObject.Find("PLAY").transform.position = tse;
-        float yy = GameObject.Find("CONF").transform.position.y + 0.7f;
-        var tsi = GameObject.Find("CONF").transform.position;
-        tsi.y = yy;
-        GameObject.Find("CONF").transform.position = tsi;
-        float zz = GameObject.Find("CREDITS").transform.position.y + 0.7f;
-        var tsp = GameObject.Find("CREDITS").transform.position;
-        tsp.y = zz;
-        GameObject.Find("CREDITS").transform.position = tsp;
-        float kk = GameObject.Find("EXIT").transform.position.y + 0.7f;
-        var tse2 = GameObject.Find("EXIT").transform.position;
-        tse2.y = kk;
-        GameObject.Find("EXIT").transform.position = tse2;
+        var playPosition = GameObject.Find("PLAY").transform.position;
+        playPosition.y -= 0.6f;
+        GameObject.Find("PLAY").transform.position = playPosition;
+        var confPosition = GameObject.Find("CONF").transform.position;
+        confPosition.y += 0.7f;
+        GameObject.Find("CONF").transform.position = confPosition;
+        var creditsPosition = GameObject.Find("CREDITS").transform.position;
+        creditsPosition.y += 0.7f;
+        GameObject.Find("CREDITS").transform.position = creditsPosition;
+        var exitPosition = GameObject.Find("EXIT").transform.position;
+        exitPosition.y += 0.7f;
+        GameObject.Find("EXIT").transform.position = exitPosition;
     }
 
     public virtual void DeletePrefs() {
@@ -541,10 +533,9 @@ public class MainMenu_UiControl : MonoBehaviour, OuyaSDK.IMenuButtonUpListener, 
     
     public virtual void OnGraphicSliderChange() { 
         graphicLevel = graphicSlider.sliderValue; 
-        var tse = GameObject.Find("GRAPHIC_bar").transform.localScale;
-        float yy = 1;
-        tse.z = yy;
-        GameObject.Find("GRAPHIC_bar").transform.localScale = tse;
+        var barScale = GameObject.Find("GRAPHIC_bar").transform.localScale;
+        barScale.z = 1;
+        GameObject.Find("GRAPHIC_bar").transform.localScale = barScale;
     }
         
     public virtual void OnBrightnessSliderChange() { 
@@ -553,28 +544,25 @@ public class MainMenu_UiControl : MonoBehaviour, OuyaSDK.IMenuButtonUpListener, 
         RenderSettings.ambientLight = new Color(0.47f + brightnessSlider.sliderValue/2, 0.40f + brightnessSlider.sliderValue/2, 0.10f + brightnessSlider.sliderValue/2 , 1);
         leftTrapdoor.renderer.sharedMaterial.color = new Color(0.55f + brightnessLevel/8, 0.55f + brightnessLevel/8, 0.55f + brightnessLevel/8 , 1);
 
-        var tse = GameObject.Find("BRIGHTNESS_bar").transform.localScale;
-        float yy = 1;
-        tse.z = yy;
-        GameObject.Find("BRIGHTNESS_bar").transform.localScale = tse;
+        var barScale = GameObject.Find("BRIGHTNESS_bar").transform.localScale;
+        barScale.z = 1;
+        GameObject.Find("BRIGHTNESS_bar").transform.localScale = barScale;
     }
     
     public virtual void OnSfxSliderChange() { 
         sfxLevel = sfxSlider.sliderValue; 
         AudioListener.volume = sfxLevel;
-        var tse = GameObject.Find("SFX_bar").transform.localScale;
-        float yy = 1;
-        tse.z = yy;
-        GameObject.Find("SFX_bar").transform.localScale = tse;
+        var barScale = GameObject.Find("SFX_bar").transform.localScale;
+        barScale.z = 1;
+        GameObject.Find("SFX_bar").transform.localScale = barScale;
     }
     
     public virtual void OnTvSliderChange() { 
         tvMargin = tvSlider.sliderValue / 10;
         cam.camera.rect = new Rect(tvMargin, tvMargin, 1 - tvMargin * 2, 1 - tvMargin * 2);
-        var tse = GameObject.Find("TV_bar").transform.localScale;
-        float yy = 1;
-        tse.z = yy;
-        GameObject.Find("TV_bar").transform.localScale = tse;
+        var barScale = GameObject.Find("TV_bar").transform.localScale;
+        barScale.z = 1;
+        GameObject.Find("TV_bar").transform.localScale = barScale;
     }
         
     public virtual void LoadOptions() {
