@@ -429,8 +429,7 @@ public class MainMenu_UiControl : MonoBehaviour, OuyaSDK.IMenuButtonUpListener, 
             yourScore.text = string.Format ("{0:00}:{1:00}", Mathf.Floor (score / 60), Mathf.Floor (score % 60)) + " - " + userName;
         } else yourScore.text = "NO DATA";
         
-        var tmp = numPlayers.ToString() + _level.ToString();
-        int _falseLevel = int.Parse(tmp);
+        int _falseLevel = int.Parse(numPlayers.ToString() + _level.ToString());
         if (!topScoresLoaded[numPlayers,_level]) {
             topScore1.text = "LOADING...";
             topScore2.text = "LOADING...";
@@ -474,21 +473,21 @@ public class MainMenu_UiControl : MonoBehaviour, OuyaSDK.IMenuButtonUpListener, 
         }
         
         if (_level == int.Parse(selectedLevel)) {        
-            if (topScore1_score[numPlayers,(int)_level-1] != string.Empty) {
-                var score1 =  int.Parse(topScore1_score[numPlayers,(int)_level-1].ToString());
-                topScore1.text = string.Format ("{0:00}:{1:00}", Mathf.Floor ((float)(score1 / 60)), Mathf.Floor ((float)(score1 % 60))) + " - " + topScore1_userName[numPlayers,(int)_level-1];
+            if (topScore1_score[numPlayers,_level-1] != string.Empty) {
+                var score1 =  int.Parse(topScore1_score[numPlayers,_level-1]);
+                topScore1.text = string.Format ("{0:00}:{1:00}", Mathf.Floor (score1 / 60), Mathf.Floor (score1 % 60)) + " - " + topScore1_userName[numPlayers,_level-1];
             }
             else topScore1.text = "NO DATA";
 
-            if (topScore2_score[numPlayers,(int)_level-1] != string.Empty) {
-                var score2 =  int.Parse(topScore2_score[numPlayers,(int)_level-1].ToString());
-                topScore2.text = string.Format ("{0:00}:{1:00}", Mathf.Floor ((float)(score2 / 60)), Mathf.Floor ((float)(score2 % 60)))  + " - " + topScore2_userName[numPlayers,(int)_level-1];
+            if (topScore2_score[numPlayers,_level-1] != string.Empty) {
+                var score2 =  int.Parse(topScore2_score[numPlayers,_level-1]);
+                topScore2.text = string.Format ("{0:00}:{1:00}", Mathf.Floor (score2 / 60), Mathf.Floor (score2 % 60))  + " - " + topScore2_userName[numPlayers,_level-1];
             }
             else topScore2.text = "NO DATA";
 
-            if (topScore3_score[numPlayers,(int)_level-1] != string.Empty) {
-                var score3 =  int.Parse(topScore3_score[numPlayers,(int)_level-1].ToString());
-                topScore3.text = string.Format ("{0:00}:{1:00}", Mathf.Floor ((float)(score3 / 60)), Mathf.Floor ((float)(score3 % 60)))  + " - " + topScore3_userName[numPlayers,(int)_level-1];
+            if (topScore3_score[numPlayers,_level-1] != string.Empty) {
+                var score3 =  int.Parse(topScore3_score[numPlayers,_level-1]);
+                topScore3.text = string.Format ("{0:00}:{1:00}", Mathf.Floor (score3 / 60), Mathf.Floor (score3 % 60))  + " - " + topScore3_userName[numPlayers,_level-1];
             }
             else topScore3.text = "NO DATA";
 
