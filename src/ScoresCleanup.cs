@@ -5,19 +5,19 @@ using System.Collections;
 [Serializable]
 public class ScoresCleanup : MonoBehaviour {
 
-	private int a, b;
+	private int numPlayers, levelNumber;
 	private string[] bestScores;
 
 	public ScoresCleanup ()
 	{
-		a = 1;
-		b = 1;
+		numPlayers = 1;
+		levelNumber = 1;
 	}
 
 	public virtual void Start ()
 	{
-		// The level id joins a and b as text, so the first request is "11".
-		StartCoroutine(CleanupScores(a.ToString() + b.ToString()));
+		// The level id joins numPlayers and levelNumber as text, so the first request is "11".
+		StartCoroutine(CleanupScores(numPlayers.ToString() + levelNumber.ToString()));
 	}
 
 
@@ -62,33 +62,33 @@ public class ScoresCleanup : MonoBehaviour {
 
 	public virtual void Next ()
 	{
-		// b counts from 1 to 28, then a moves to 2 and b restarts at 1: "128" is followed by "21", and the walk ends after "228".
-		if (b != 28) b++;
-		else if (a != 2) {
-			b = 1;
-			a = 2;
+		// levelNumber counts from 1 to 28, then numPlayers moves to 2 and levelNumber restarts at 1: "128" is followed by "21", and the walk ends after "228".
+		if (levelNumber != 28) levelNumber++;
+		else if (numPlayers != 2) {
+			levelNumber = 1;
+			numPlayers = 2;
 		}
 		else return;
 		
-		StartCoroutine(CleanupScores(a.ToString() + b.ToString()));
+		StartCoroutine(CleanupScores(numPlayers.ToString() + levelNumber.ToString()));
 	}
 	
 	public virtual IEnumerator DeletePlayer (string uname)
 	{
-		string url2 = "https://api.scoreoid.com/v1/deletePlayer";
+		string url = "https://api.scoreoid.com/v1/deletePlayer";
 		
-		WWWForm form2 = new WWWForm();
-		form2.AddField("api_key", "YOUR_SCOREOID_API_KEY");
-		form2.AddField("game_id", "YOUR_SCOREOID_GAME_ID");
-		form2.AddField("response", "json");
-		form2.AddField("username", uname);
+		WWWForm form = new WWWForm();
+		form.AddField("api_key", "YOUR_SCOREOID_API_KEY");
+		form.AddField("game_id", "YOUR_SCOREOID_GAME_ID");
+		form.AddField("response", "json");
+		form.AddField("username", uname);
 		
-		WWW www2 = new WWW(url2, form2);
+		WWW www = new WWW(url, form);
 		
-		yield return www2;
+		yield return www;
 		
 		// Only success is logged; a failed delete prints nothing.
-		if (www2.error == null){
+		if (www.error == null){
 			Debug.Log("Player (" + uname + ") successfully deleted from SCOREOID server");
 		}
 	}
