@@ -30,7 +30,7 @@ public class PlayerControl_MainMenu : MonoBehaviour {
 	{
 		// Idle is only faded in once not falling and the landing clip has blended down to zero
 		// weight, so the landing animation is never cut short.
-		if ((!(isFalling)) && (player_3Dmodel.animation["jumpLand"].weight == 0))
+		if (!isFalling && player_3Dmodel.animation["jumpLand"].weight == 0)
 			player_3Dmodel.animation.CrossFade("idle", 0.5f * Time.deltaTime);
 	}
 	
@@ -49,16 +49,16 @@ public class PlayerControl_MainMenu : MonoBehaviour {
 			
 			// Free fall starts only once vertical speed is negative, so the upward part of a jump
 			// keeps its current animation.
-			if((!(moving_direction.y >= 0)) && (!(isFalling))) {
+			if (moving_direction.y < 0 && !isFalling) {
 				player_3Dmodel.animation.CrossFade("freeFall", 10.5f * Time.deltaTime);
 				isFalling = true;
 			}
 		}
 		else {
-			if (!(isFalling)) {
+			if (!isFalling) {
 				// On the ground, a faster downward speed decays by 10% per step until it reaches
 				// -player_weight, which then keeps a constant downward push.
-				if (!(moving_direction.y >= -player_weight))
+				if (moving_direction.y < -player_weight)
 					moving_direction.y = moving_direction.y * 0.9f;
 				else
 					moving_direction.y = -player_weight;
@@ -68,12 +68,11 @@ public class PlayerControl_MainMenu : MonoBehaviour {
 
 	public virtual void OnControllerColliderHit (ControllerColliderHit hit)
 	{
-		Rigidbody body = hit.rigidbody;
 		// A positive normal.y means the surface hit faces up, so the contact is below the
 		// controller.
-		bool isBelowUse = (hit.normal.y > 0);
+		bool isBelow = hit.normal.y > 0;
 
-		if (isBelowUse && isFalling) {
+		if (isBelow && isFalling) {
 			player_3Dmodel.animation.Play("jumpLand",PlayMode.StopAll);
 			// Fading jumpLand to weight 0 over 0.25 s is what lets Update switch back to idle.
 			player_3Dmodel.animation.Blend("jumpLand",0,0.25f);

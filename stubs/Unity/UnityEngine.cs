@@ -169,7 +169,6 @@ public class Renderer : Component { public bool enabled = true; public Material 
 public class Camera : Component { public Rect rect = new(0, 0, 1, 1); }
 public class TextMesh : Component { public string text = ""; }
 public class Collider : Component { }
-public class Rigidbody : Component { }
 public class AudioSource : Component {
     public bool isPlaying { get; private set; }
     public void Play() => isPlaying = true;
@@ -180,7 +179,7 @@ public class ParticleSystem : Component {
     public void Play() => isPlaying = true;
 }
 
-public class ControllerColliderHit { public Rigidbody rigidbody; public Vector3 normal; }
+public class ControllerColliderHit { public Vector3 normal; }
 
 /// <summary>Moves over flat ground at y = 0: reaching it stops there and reports the hit.</summary>
 public class CharacterController : Component {
